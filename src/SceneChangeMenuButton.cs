@@ -1,5 +1,4 @@
 using MivoRia.Country;
-using BestHTTP.JSON.LitJson;
 using Calnoro.VME.Player;
 using Calnoro.VME.Scripts.Baz;
 using TMPro;

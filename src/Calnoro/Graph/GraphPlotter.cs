@@ -25,8 +25,6 @@ namespace Calnoro.Graph
         private float overallScale = 1f;
         /// <summary>
         /// Every line thickness is divided by this, so an axisThickness of 0.6 is drawn at 0.06.
-        /// Tick thicknesses are divided once by the caller and again inside DrawXUnits and
-        /// DrawYUnits, so a major tick of 0.2 is drawn at 0.002.
         /// </summary>
         private float thicknessAdjustment = 10f;
 
@@ -973,7 +971,7 @@ namespace Calnoro.Graph
             unit.AddPoint(posYMin);
             unit.AddPoint(posYMax);
 
-            Draw.Polyline(unit, false, unitThickness / thicknessAdjustment, unitColor);
+            Draw.Polyline(unit, false, unitThickness, unitColor);
         }
 
         private void DrawXUnits(Vector2 startPoint, float i, PolylinePath unit, float unitMarkingSize, float unitThickness, Color unitColor)
@@ -984,7 +982,7 @@ namespace Calnoro.Graph
             unit.AddPoint(posXMin);
             unit.AddPoint(posXMax);
 
-            Draw.Polyline(unit, false, unitThickness / thicknessAdjustment, unitColor);
+            Draw.Polyline(unit, false, unitThickness, unitColor);
         }
 
         /// <summary>

@@ -38,10 +38,12 @@ namespace Calnoro.VME
         private void Start()
         {
             player = GameObject.FindGameObjectWithTag("Player");
+            InitialiseFloatingIcon();
         }
 
         private void Update()
         {
+            UpdateFloatingIcon();
         }
 
         private void LateUpdate()

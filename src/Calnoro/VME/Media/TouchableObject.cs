@@ -69,7 +69,7 @@ namespace Calnoro.VME.Media
 
             OnFocus();
 
-            var zoomScript = GetComponent<Calnoro.VME.Player.Zoom>();
+            var zoomScript = GetComponent<Calnoro.VME.Zoom>();
             if (zoomScript)
             {
                 zoomScript.ActivateZoom();

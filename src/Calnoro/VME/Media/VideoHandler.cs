@@ -1,5 +1,4 @@
 using BestHTTP;
-using BestHTTP.Caching;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -26,6 +26,7 @@ namespace Calnoro.VME.UI
         {
             Singleton<SceneController>.Instance.AfterSceneLoad += AfterSceneLoad;
             Singleton<SceneController>.Instance.BeforeSceneUnload += BeforeSceneUnload;
+            AfterSceneLoad();
         }
 
         private void OnDestroy()
@@ -40,6 +41,7 @@ namespace Calnoro.VME.UI
         void AfterSceneLoad()
         {
             SetRoomInfo();
+            StartCoroutine(DelayDisplayRoomInfo());
         }
 
         void BeforeSceneUnload()
@@ -152,14 +154,10 @@ namespace Calnoro.VME.UI
                     break;
             }
 
-            // The button is only ever hidden here, never reshown, so after visiting a room without
-            // info it stays off in later rooms.
-            if (!infoAvailable)
-            {
-                // Path must match the canvas hierarchy; a missing child throws on gameObject.
-                GameObject infoButton = uiCanvas.transform.Find("Main/Toolbar/Button (Room Info)").gameObject;
-                infoButton.SetActive(false);
-            }
+            // The button is shown exactly when the room has info.
+            // Path must match the canvas hierarchy; a missing child throws on gameObject.
+            GameObject infoButton = uiCanvas.transform.Find("Main/Toolbar/Button (Room Info)").gameObject;
+            infoButton.SetActive(infoAvailable);
         }
 
         /// <summary>

@@ -50,11 +50,10 @@ namespace MivoRia.DataPod.Factor
             foreach (var attribute in factor.attributes)
             {
                 var attributeInstance = currentCountry.attributes[attribute.id];
-                // The first attribute without a score stops the whole loop, so any later
-                // attributes are not shown.
+                // An attribute without a score is skipped; the attributes after it still show.
                 if (string.IsNullOrEmpty(attributeInstance.score))
                 {
-                    return;
+                    continue;
                 }
                 var attrib = SpawnAttribute().GetComponent<FactorAttribute>();
                 attrib.UpdateLabel(attribute.name);

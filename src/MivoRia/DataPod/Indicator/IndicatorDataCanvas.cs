@@ -172,9 +172,9 @@ namespace MivoRia.DataPod.Indicator
                     minYValue = Mathf.Min(currentYValue, minYValue);
                 }
 
-                // Float % keeps the sign of the dividend, so a negative min rounds up toward zero
-                // and can sit above the lowest point.
-                var low = minYValue % indicator.yAxisUnitsPerDivision;
+                // Float % keeps the sign of the dividend, so the remainder is brought into 0..step
+                // and a negative min rounds down too, keeping the lowest point in view.
+                var low = (minYValue % indicator.yAxisUnitsPerDivision + indicator.yAxisUnitsPerDivision) % indicator.yAxisUnitsPerDivision;
                 var boundMin = minYValue - low;
                 var high = maxYValue % indicator.yAxisUnitsPerDivision;
                 var boundMax = maxYValue - high;

@@ -2,7 +2,6 @@ using System;
 using MivoRia.Country;
 using MivoRia.Data;
 using Calnoro.VME.Media;
-using Calnoro.VME.Media.Image;
 using TMPro;
 using UnityEngine;
 
