@@ -48,7 +48,7 @@ public static class CountryRoomScene
             Build.Asset<IndicatorGroup>("Environment", "indicators", new[] { green, co2 }),
         };
 
-        var attributes = new[] { "Rule of Law", "Transparency", "Research", "Patents", "Start-ups", "Clean Energy", "Recycling" }
+        var attributes = new[] { "Rule of Law", "Transparency", "Research", "Start-ups", "Patents", "Clean Energy", "Recycling" }
             .Select((name, i) => Build.Asset<Attribute>(name, "id", 11 + i)).ToArray();
         factors = new[]
         {
@@ -68,7 +68,7 @@ public static class CountryRoomScene
                     new[] { 4.6, 4.6, 4.6, 4.5, 4.3, 3.8, 4.2 },
                     new double[0],
                 },
-                new[] { "72.5", "64.0", "58.3" }, new[] { "78.0", "67.0", "70.2", "61.5", "", "55.0", "61.6" }),
+                new[] { "72.5", "64.0", "58.3" }, new[] { "78.0", "67.0", "70.2", "", "61.5", "55.0", "61.6" }),
             MakeCountry("Germany", "de", "Berlin", "Central Europe", Color.black, new Color(0.87f, 0, 0), new Color(1, 0.81f, 0),
                 indicators, new[]
                 {
@@ -78,7 +78,7 @@ public static class CountryRoomScene
                     new[] { 8.9, 8.9, 8.7, 8.4, 7.9, 7.3, 7.7 },
                     new double[0],
                 },
-                new[] { "80.1", "75.4", "69.9" }, new[] { "85.0", "75.2", "79.9", "77.0", "69.3", "63.3", "76.5" }),
+                new[] { "80.1", "75.4", "69.9" }, new[] { "85.0", "75.2", "79.9", "69.3", "77.0", "63.3", "76.5" }),
         };
 
         // The wall graphs: six points 2000..2020, so the animation (five steps) reaches the last one.

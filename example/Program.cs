@@ -111,7 +111,9 @@ public static class Program
                 var decals = UnityEngine.Object.FindObjectsOfType<EasyDecal>();
                 foreach (var decal in decals)
                 {
-                    (decal.Projector as BoxProjector)?.Project();
+                    var box = decal.Projector as BoxProjector;
+                    box?.Project();
+                    Console.WriteLine($"decal {decal.name} on " + string.Join(", ", box?.Candidates.Select(c => c.name) ?? new string[0]));
                 }
                 foreach (var combined in RuntimeDecalCombiner.Combine(decals))
                 {
@@ -198,7 +200,7 @@ public static class Program
             var texture = renderer.sharedMaterial ? renderer.sharedMaterial.mainTexture : null;
             if (texture)
             {
-                Console.WriteLine($"texture on {renderer.name}: {texture.width}x{texture.height}");
+                Console.WriteLine($"texture on {renderer.name}: {texture.name} {texture.width}x{texture.height}");
             }
         }
         foreach (var player in UnityEngine.Object.FindObjectsOfType<UniversalMediaPlayer>().Where(p => p.Path != null))
@@ -236,6 +238,21 @@ public static class Program
             Console.WriteLine($"shapes of {drawn.Key.name}: " + string.Join(", ", drawn.Value.GroupBy(s => s.Kind).Select(g => $"{g.Count()} {g.Key}")));
             Console.WriteLine("  texts: " + string.Join(" | ", drawn.Value.Where(s => s.Text != null).Select(s => s.Text)));
         }
+        // Scenery that moves by itself, the door leaves, the ambient objects and the decals shown.
+        foreach (var moving in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.GetComponent<RotateObject>() || t.GetComponent<SimpleMove>() || t.name.StartsWith("Hyperloop Pod Car") || t.name.StartsWith("Door ") || t.name.EndsWith(" Cube")))
+        {
+            Console.WriteLine($"{moving.name} at {V(moving.position)}, turned to {V(moving.rotation.eulerAngles)}");
+        }
+        foreach (var tag in new[] { "CountryColor1", "CountryColor2", "CountryColor3" })
+        {
+            foreach (var tinted in GameObject.FindGameObjectsWithTag(tag).SelectMany(g => g.GetComponentsInChildren<MeshRenderer>()))
+            {
+                Console.WriteLine($"{tag} {tinted.name}: {tinted.sharedMaterial.color}");
+            }
+        }
+        var ambient = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is SparksExecutioner || b is PrefabSnap || b is Todo);
+        Console.WriteLine("ambient: " + string.Join(", ", ambient.Select(b => b.name).DefaultIfEmpty("none")));
+        Console.WriteLine("decals shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<EasyDecal>().Select(d => d.name).DefaultIfEmpty("none")));
         foreach (var label in GUI.labels)
         {
             Console.WriteLine("label: " + label.text);

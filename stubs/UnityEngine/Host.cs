@@ -293,7 +293,6 @@ namespace UnityEngine
             if (o is GameObject go)
             {
                 List<GameObject> tree = Tree(go);
-                go.transform.Link(null);
                 foreach (GameObject g in tree)
                     g.dying = true;
                 foreach (GameObject g in tree)
@@ -303,6 +302,8 @@ namespace UnityEngine
                     foreach (Component c in g.components.ToArray())
                         if (c is MonoBehaviour b && b.awoken && !b.destroyed)
                             Call(b, "OnDestroy", null, false);
+                // As in Unity, the object leaves its parent only after OnDisable and OnDestroy.
+                go.transform.Link(null);
                 foreach (GameObject g in tree)
                 {
                     g.destroyed = true;

@@ -149,11 +149,16 @@ namespace UnityEngine
 
         public Texture GetTexture(string name) => values.TryGetValue(name, out var v) ? v as Texture : null;
 
+        // As in Unity, a colour the shader lacks is not kept and logs an error.
         public void SetColor(string name, Color value)
         {
             if (HasProperty(name))
             {
                 values[name] = value;
+            }
+            else
+            {
+                Debug.LogError($"Material '{this.name}' with Shader '{shader?.name}' doesn't have a color property '{name}'");
             }
         }
 
