@@ -23,12 +23,13 @@ using UnityEngine.UI;
 public static class Program
 {
     const float FrameTime = 1f / 30;
-    static readonly Stopwatch clock = Stopwatch.StartNew();
+    static readonly Stopwatch clock = new Stopwatch();
 
     public static void Main(string[] args)
     {
         Host.EnterPlayMode();
         Game.Setup();
+        clock.Start();
         SceneManager.LoadScene(0);
         Frames(1);
         var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
@@ -130,14 +131,14 @@ public static class Program
         return true;
     }
 
-    /// <summary>Frames paced in real time, so downloads land as they would in the game.</summary>
+    /// <summary>Frames paced in real time once the game runs, so downloads land as they would.</summary>
     static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
         {
             Host.Frame(FrameTime);
             var ahead = Time.time - clock.Elapsed.TotalSeconds;
-            if (ahead > 0)
+            if (clock.IsRunning && ahead > 0)
             {
                 Thread.Sleep(TimeSpan.FromSeconds(ahead));
             }

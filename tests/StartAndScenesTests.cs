@@ -42,11 +42,14 @@ public class StartAndScenesTests : World
         SceneManager.LoadScene(0);
         Frames(1);
         Assert.Equal("Intro", Active);
-        var logos = (GameObject[])Get(Object.FindObjectOfType<IntroAnimation>(), "logos");
+        var intro = Object.FindObjectOfType<IntroAnimation>();
+        var logos = (GameObject[])Get(intro, "logos");
         Assert.Equal(new[] { true, false, false }, Shown(logos));
         // speedScale 5: a logo every second instead of every five, the Foyer after three.
         Seconds(1.5f);
         Assert.Equal(new[] { true, true, false }, Shown(logos));
+        Assert.InRange(logos[0].transform.localScale.x, 1.2f, 1.5f);
+        Assert.True(((CanvasGroup)Get(intro, "cg")).alpha > 0.5f);
         Seconds(1);
         Assert.True(logos[2].activeSelf);
         Assert.Equal("Intro", Active);
@@ -125,6 +128,8 @@ public class StartAndScenesTests : World
         Seconds(0.5f);
         Assert.InRange(fader.alpha, 0.3f, 0.7f);
         Assert.Empty(events);
+        // A change asked for while the fade runs is ignored.
+        SceneController.Instance.FadeAndLoadScene(Build.Ref("Country Room"));
         Until(() => fader.alpha == 0);
         Assert.Equal(new[] { "unload Country Room at 1", "load Foyer" }, events);
         Assert.Equal(new Vector3(0, 0, -1.5f), Mover.transform.position);

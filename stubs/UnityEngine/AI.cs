@@ -71,7 +71,8 @@ namespace UnityEngine.AI
                 velocity = Vector3.zero;
                 return;
             }
-            Vector3 to = Vector3.MoveTowards(from, target, Mathf.Min(speed * dt, left));
+            // Arrival ends a hair inside stoppingDistance, so remainingDistance <= stoppingDistance holds.
+            Vector3 to = Vector3.MoveTowards(from, target, Mathf.Min(speed * dt, left + 1e-4f));
             transform.position = to;
             velocity = (to - from) / dt;
             var flat = new Vector3(velocity.x, 0, velocity.z);
