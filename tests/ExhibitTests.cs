@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using System.Net;
 using System.Net.Http;
 using Calnoro.VME.Media;
@@ -113,7 +114,9 @@ public class ExhibitTests : World
         // A tenth of the ranges: 5 units is beyond medium (0.8) but within low (10).
         var scaled = Poster("welcome.jpg", 0.1f, true, 5);
         var missing = Poster("missing.jpg", 1, true, 1);
-        Until(() => Width(full) == 64);
+        Until(() => Width(full) == 64 && Width(noHiRes) == 32 && Width(scaled) == 8);
+        // Time for any further download to land: none comes.
+        Thread.Sleep(300);
         Seconds(0.5f);
         Assert.Equal(32, Width(noHiRes));
         Assert.Equal(8, Width(scaled));
@@ -135,7 +138,7 @@ public class ExhibitTests : World
     {
         Foyer("Start reception");
         var video = Find<VideoHandler>("Video");
-        Assert.Equal(16, Width("Video"));
+        Until(() => Width("Video") == 16);
         TapOn("Video");
         Until(() => Ump.Length > 0);
         Assert.Equal(VideoHost + "videos/foyer/welcome_,8,00k.mp4.urlset/master.m3u8", Ump.Path);
