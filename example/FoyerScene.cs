@@ -26,7 +26,7 @@ public static class FoyerScene
         loadingDot = Host.BuildPrefab(() => Panel("Loading Dot", null, Vector3.zero, Vector3.one * 0.05f));
         podCar = Host.BuildPrefab(() => Panel("Hyperloop Pod Car", null, Vector3.zero, new Vector3(3, 1, 1)));
         atlas = Build.Asset<DecalTextureAtlas>("Foyer Decal Atlas", "Material", Build.Mat("Unlit/Texture"));
-        portalUnlocked = Build.Asset<Condition>("Portal unlocked", "description", "The portal has been unlocked");
+        portalUnlocked = Build.Asset<Condition>("Portal unlocked");
         toCountryRoom = Build.Asset<SceneReaction>("To Country Room", "delay", 0.5f,
             "scene", Build.Ref("Country Room"), "startingPointInSceneName", "DEFAULT");
         toCountryRoomUnlocked = Build.Asset<SceneReaction>("To Country Room reception", "delay", 0f,

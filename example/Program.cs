@@ -201,7 +201,7 @@ public static class Program
             var texture = renderer.sharedMaterial ? renderer.sharedMaterial.mainTexture : null;
             if (texture)
             {
-                Console.WriteLine($"texture on {renderer.name}: {texture.name} {texture.width}x{texture.height}");
+                Console.WriteLine($"texture on {renderer.name}: {texture.width}x{texture.height} {texture.name}".TrimEnd());
             }
         }
         foreach (var player in UnityEngine.Object.FindObjectsOfType<UniversalMediaPlayer>().Where(p => p.Path != null))

@@ -28,12 +28,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     public class AsyncOperationHandle<T> : IEnumerator
     {
         Action<AsyncOperationHandle<T>> completed;
-        bool released;
 
         public AsyncOperationStatus Status { get; private set; }
         public T Result { get; private set; }
         public bool IsDone => Status != AsyncOperationStatus.None;
-        public bool IsValid() => !released;
 
         // Handlers run in the callbacks phase of a later frame, also those added after completion.
         public event Action<AsyncOperationHandle<T>> Completed
@@ -63,8 +61,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             completed = null;
             c?.Invoke(this);
         }
-
-        internal void Release() => released = true;
 
         object IEnumerator.Current => null;
         bool IEnumerator.MoveNext() => !IsDone;
@@ -193,6 +189,8 @@ namespace UnityEngine.AddressableAssets
             return handle;
         }
 
-        public static void Release<T>(AsyncOperationHandle<T> handle) => handle?.Release();
+        public static void Release<T>(AsyncOperationHandle<T> handle)
+        {
+        }
     }
 }

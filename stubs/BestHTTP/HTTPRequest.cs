@@ -11,7 +11,6 @@ namespace BestHTTP
 {
     public enum HTTPRequestStates
     {
-        Initial,
         Processing,
         Finished,
         Error,

@@ -90,7 +90,7 @@ namespace ChartAndGraph
 
     public class GraphChartData : CategoryData<(double x, double y)>
     {
-        public void AddPointToCategory(string category, double x, double y, double pointSize = -1) => Points(category).Add((x, y));
+        public void AddPointToCategory(string category, double x, double y, double pointSize) => Points(category).Add((x, y));
     }
 
     public class ScrollableViewData

@@ -205,8 +205,6 @@ public static class LeanTween
     static readonly List<LTDescr> tweens = new List<LTDescr>();
     static readonly List<LTSeq> sequences = new List<LTSeq>();
 
-    public static int tweensRunning => tweens.Count;
-
     [ModuleInitializer]
     internal static void Hook()
     {
@@ -320,7 +318,7 @@ public static class LeanTween
     public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback) =>
         Add(gameObject, delayTime, null, null).setOnComplete(callback);
 
-    public static LTSeq sequence(bool initSequence = true)
+    public static LTSeq sequence(bool initSequence)
     {
         var s = new LTSeq();
         sequences.Add(s);

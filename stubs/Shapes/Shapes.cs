@@ -10,9 +10,7 @@ namespace Shapes
 {
     public enum TextAlign
     {
-        Left,
-        Center,
-        Right
+        Left
     }
 
     public class ImmediateModeShapeDrawer : MonoBehaviour

@@ -50,8 +50,6 @@ namespace UnityEngine
             Host.RefreshTree(this);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type)
@@ -133,7 +131,7 @@ namespace UnityEngine
         }
 
         // Every behaviour of this (active) object with such a method, private included.
-        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, SendMessageOptions options)
         {
             bool received = activeInHierarchy && Host.Send(this, methodName, null, false);
             if (!received && options == SendMessageOptions.RequireReceiver)

@@ -34,11 +34,5 @@ namespace UnityEngine
             N.Vector3 v = N.Vector3.Transform(new N.Vector3(p.x, p.y, p.z), n);
             return new Vector3(v.X, v.Y, v.Z);
         }
-
-        public Vector3 MultiplyVector(Vector3 p)
-        {
-            N.Vector3 v = N.Vector3.TransformNormal(new N.Vector3(p.x, p.y, p.z), n);
-            return new Vector3(v.X, v.Y, v.Z);
-        }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.Networking
     {
         public enum Result
         {
-            InProgress,
             Success,
             ConnectionError,
             ProtocolError,

@@ -47,8 +47,6 @@ namespace UnityEngine
                 Host.SetScene(go.transform.root.gameObject, SceneManagement.SceneManager.dontDestroy);
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null, false, default, default);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
             (T)Host.Clone(original, parent, false, default, default);
 

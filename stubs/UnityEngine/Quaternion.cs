@@ -28,8 +28,6 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) =>
             AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 
-        public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
-
         // From the rotation matrix R = Ry * Rx * Rz, in 0..360.
         public Vector3 eulerAngles
         {
@@ -105,7 +103,5 @@ namespace UnityEngine
             Vector3 u = new Vector3(q.x, q.y, q.z), t = Vector3.Cross(u, v) * 2;
             return v + t * q.w + Vector3.Cross(u, t);
         }
-
-        public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
     }
 }

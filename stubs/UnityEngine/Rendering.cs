@@ -9,7 +9,6 @@ namespace UnityEngine.Experimental.Rendering
 {
     public enum GraphicsFormat
     {
-        None,
         R8G8B8_SRGB,
         R8G8B8A8_SRGB
     }
@@ -28,8 +27,6 @@ namespace UnityEngine
     {
         Material[] mats = new Material[0];
         [NonSerialized] List<Material> mine; // copies this renderer made (a clone makes its own)
-
-        public bool enabled { get; set; } = true;
 
         public Material sharedMaterial
         {
@@ -266,10 +263,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
     public class TextMesh : Component
@@ -348,7 +341,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+        UpperLeft
     }
 
     public class GUIStyleState

@@ -82,8 +82,6 @@ namespace UnityEngine.SceneManagement
             return null;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             if (!scene.isLoaded)

@@ -69,8 +69,6 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public void SetParent(Transform p) => SetParent(p, true);
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             for (Transform t = p; t != null; t = t.parentT)
@@ -151,7 +149,7 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchorMin, anchorMax = Vector2.one;
+        public Vector2 anchorMax = Vector2.one;
         // The rectangle this element covers on screen, in pixels from the lower left (host-set).
         public Rect screenRect;
     }
