@@ -62,7 +62,6 @@ namespace BestHTTP
 
         public Uri CurrentUri { get; }
         public HTTPRequestStates State { get; private set; }
-        public HTTPResponse Response { get; private set; }
         public Exception Exception { get; private set; }
 
         public HTTPRequest Send()
@@ -107,7 +106,6 @@ namespace BestHTTP
                         return;
                     }
                     State = state;
-                    Response = response;
                     Exception = error;
                     callback?.Invoke(this, response);
                 });

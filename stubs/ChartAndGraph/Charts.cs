@@ -7,15 +7,8 @@ namespace ChartAndGraph
 {
     public class ChartDynamicMaterial
     {
-        public Material Normal;
-        public Color Hover;
-        public Color Selected;
-
         public ChartDynamicMaterial(Material normal, Color hover, Color selected)
         {
-            Normal = normal;
-            Hover = hover;
-            Selected = selected;
         }
     }
 
@@ -50,10 +43,13 @@ namespace ChartAndGraph
     public class CategoryData<T>
     {
         public readonly Dictionary<string, List<T>> Categories = new Dictionary<string, List<T>>();
-        public bool InBatch { get; private set; }
+        public void StartBatch()
+        {
+        }
 
-        public void StartBatch() => InBatch = true;
-        public void EndBatch() => InBatch = false;
+        public void EndBatch()
+        {
+        }
         public void ClearCategory(string category) => Points(category).Clear();
 
         public List<T> Points(string category)
@@ -102,10 +98,8 @@ namespace ChartAndGraph
 
     public class PyramidCategory
     {
-        public string Name, Title, Text;
-        public ChartDynamicMaterial Material;
-        public Sprite Image;
-        public float Alpha, HeightRatio, LeftSlope, RightSlope, PositionBlend, Scale, ShiftX, ShiftY;
+        public string Name;
+        public float HeightRatio;
     }
 
     public class PyramidData
@@ -118,11 +112,7 @@ namespace ChartAndGraph
             {
                 throw new ArgumentException("A category named " + category + " already exists");
             }
-            Categories.Add(new PyramidCategory
-            {
-                Name = category, Material = material, Title = title, Text = text, Image = image, Alpha = alpha, HeightRatio = heightRatio,
-                LeftSlope = leftSlope, RightSlope = rightSlope, PositionBlend = positionBlend, Scale = scale, ShiftX = shiftX, ShiftY = shiftY
-            });
+            Categories.Add(new PyramidCategory { Name = category, HeightRatio = heightRatio });
         }
 
         public void SetCategoryHeightRatio(string category, float heightRatio) =>

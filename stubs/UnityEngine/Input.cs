@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -72,7 +71,6 @@ namespace UnityEngine
                 for (int i = 0; i < current.Length; i++)
                 {
                     current[i].phase = TouchPhase.Stationary;
-                    current[i].deltaPosition = Vector2.zero;
                 }
             }
             touchesSet = false;

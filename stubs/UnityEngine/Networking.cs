@@ -24,7 +24,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
 
         internal UnityWebRequest(string url, DownloadHandler downloadHandler)
         {
@@ -45,7 +44,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation(this);
+            var op = new UnityWebRequestAsyncOperation();
             var http = Client();
             var handler = downloadHandler;
             Task.Run(async () =>
@@ -80,7 +79,6 @@ namespace UnityEngine.Networking
                     }
                     error = err;
                     result = r;
-                    isDone = true;
                     op.Complete();
                 });
             });
@@ -94,12 +92,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; }
-
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
-        {
-            webRequest = request;
-        }
     }
 
     public static class UnityWebRequestMultimedia
