@@ -291,6 +291,11 @@ public class ExhibitTests : World
         Run("press Back");
         Assert.False(Source.isPlaying);
         Assert.False(UI<AudioUIManager>("audioUICanvas").activeSelf);
+
+        // The clip stays held, but a zoom onto another exhibit shows no audio UI.
+        Seconds(2);
+        TapOn("Text");
+        Assert.False(UI<AudioUIManager>("audioUICanvas").activeSelf);
     }
 
     [Fact]

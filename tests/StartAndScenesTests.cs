@@ -233,11 +233,21 @@ public class StartAndScenesTests : World
     [Fact]
     public void RoomInfoButtonHidesWithoutInfoAndShowsAgainWithIt()
     {
-        Enter("Foyer");
+        Enter("Foyer", 0);
         var button = Find<Button>("Button (Room Info)").gameObject;
+        var panel = (GameObject)Get(Object.FindObjectOfType<RoomInfoManager>(), "roomInfoPanel");
         Change("Country Room");
         Assert.False(button.activeSelf);
+        float loaded = 0;
+        SceneController.Instance.AfterSceneLoad += () => loaded = Time.time;
         Change("Foyer");
         Assert.True(button.activeSelf);
+
+        // The first Foyer's pending display is dropped on leaving: the panel opens 5 s after the
+        // latest load, and leaving the room closes it.
+        Until(() => panel.activeSelf);
+        Assert.Equal(5f, Time.time - loaded, 0.1f);
+        Change("Country Room");
+        Assert.False(panel.activeSelf);
     }
 }

@@ -96,6 +96,8 @@ namespace UnityEngine
             return Host.StartCoroutine(this, routine);
         }
 
+        public void StopAllCoroutines() => Host.StopCoroutines(this);
+
         public void Invoke(string methodName, float time) => Host.invokes.Add(new Host.Invocation(this, methodName, Time.time + time, Time.frameCount));
     }
 

@@ -46,7 +46,8 @@ namespace Calnoro.VME.UI
 
         void BeforeSceneUnload()
         {
-            
+            StopAllCoroutines();
+            roomInfoPanel.SetActive(false);
         }
 
         IEnumerator DelayDisplayRoomInfo()

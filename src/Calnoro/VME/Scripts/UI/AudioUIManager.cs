@@ -118,7 +118,7 @@ namespace Calnoro.VME.Scripts.UI
         /// </summary>
         void OnZoom()
         {
-            if (_apm.currentHandler && _apm.currentHandlerHasValidSource)
+            if (_apm.currentHandler && _apm.currentHandler == TouchableObject.lastTouched && _apm.currentHandlerHasValidSource)
             {
                 ShowAudioUICanvas();
             }
