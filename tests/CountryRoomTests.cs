@@ -12,6 +12,7 @@ using MivoRia.DataPod.Indicator;
 using Shapes;
 using TMPro;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -84,7 +85,10 @@ public class CountryRoomTests : World
 
         for (int i = 1; i <= 6; i++)
         {
-            Assert.Equal("fr-photo-" + i, Find<MeshRenderer>("Photo " + i).sharedMaterial.mainTexture.name);
+            var photo = Find<MeshRenderer>("Photo " + i).sharedMaterial.mainTexture;
+            Assert.Equal("fr-photo-" + i, photo.name);
+            // Its handle is held while the photo shows.
+            Assert.DoesNotContain(photo, Addressables.Released);
         }
         foreach (var n in new[] { "1a", "1b", "2a", "2b", "3a", "3b" })
         {
@@ -238,6 +242,9 @@ public class CountryRoomTests : World
         Tap("Factor Pod 3");
         Assert.Equal("Sustainability", Text("Factor Title"));
         Assert.Empty(Bars());
+        // Not Innovation's 64 left on the arc.
+        Assert.Equal(0f, Find<Disc>("Arc").AngRadiansEnd);
+        Assert.Equal("0.00", Find<TextMesh>("Score").text);
     }
 
     [Fact]

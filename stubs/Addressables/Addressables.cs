@@ -110,6 +110,8 @@ namespace UnityEngine.AddressableAssets
         // Key -> asset, filled by the host; emptied when play mode is entered again.
         public static readonly Dictionary<string, object> Catalog = new Dictionary<string, object>();
         static readonly List<(int frame, Func<bool> ready, Action run)> pending = new List<(int, Func<bool>, Action)>();
+        // The results of released handles: Unity may unload such an asset while it is still in use.
+        public static readonly List<object> Released = new List<object>();
 
         [ModuleInitializer]
         internal static void Hook()
@@ -119,6 +121,7 @@ namespace UnityEngine.AddressableAssets
             {
                 Catalog.Clear();
                 pending.Clear();
+                Released.Clear();
             };
         }
 
@@ -191,6 +194,7 @@ namespace UnityEngine.AddressableAssets
 
         public static void Release<T>(AsyncOperationHandle<T> handle)
         {
+            Released.Add(handle.Result);
         }
     }
 }

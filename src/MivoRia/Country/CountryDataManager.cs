@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Calnoro.Graph;
 using Calnoro.VME.Media;
 using Calnoro.VME.Player;
@@ -71,6 +72,9 @@ namespace MivoRia.Country
         public PosterHandler recipePdfCoverRight;
 
         public event Action<string> CountryNameChanged;
+
+        // The photo handles, held while their textures show and released with the room.
+        private readonly List<AsyncOperationHandle<Texture2D>> photoHandles = new List<AsyncOperationHandle<Texture2D>>();
 
         void Start()
         {
@@ -234,67 +238,73 @@ namespace MivoRia.Country
             currentCountry.texture1AssetRef.LoadAssetAsync().Completed +=
                 (AsyncOperationHandle<Texture2D> obj) =>
                 {
-                    // A failed load leaves that image untouched and the handle is not released.
+                    // A failed load leaves that image untouched; each handle is kept until
+                    // OnDestroy, as the material goes on using the texture.
+                    photoHandles.Add(obj);
                     if (obj.Status == AsyncOperationStatus.Succeeded)
                     {
                         ChangeImageTexture("CountryImage1", obj.Result);
-                        
-                        // The handle is released right after the texture is assigned to the
-                        // material.
-                        Addressables.Release(obj);
                     }
                     return;
                 };
             currentCountry.texture2AssetRef.LoadAssetAsync().Completed +=
                 (AsyncOperationHandle<Texture2D> obj) =>
                 {
+                    photoHandles.Add(obj);
                     if (obj.Status == AsyncOperationStatus.Succeeded)
                     {
                         ChangeImageTexture("CountryImage2", obj.Result);
-                        Addressables.Release(obj);
                     }
                     return;
                 };
             currentCountry.texture3AssetRef.LoadAssetAsync().Completed +=
                 (AsyncOperationHandle<Texture2D> obj) =>
                 {
+                    photoHandles.Add(obj);
                     if (obj.Status == AsyncOperationStatus.Succeeded)
                     {
                         ChangeImageTexture("CountryImage3", obj.Result);
-                        Addressables.Release(obj);
                     }
                     return;
                 };
             currentCountry.texture4AssetRef.LoadAssetAsync().Completed +=
                 (AsyncOperationHandle<Texture2D> obj) =>
                 {
+                    photoHandles.Add(obj);
                     if (obj.Status == AsyncOperationStatus.Succeeded)
                     {
                         ChangeImageTexture("CountryImage4", obj.Result);
-                        Addressables.Release(obj);
                     }
                     return;
                 };
             currentCountry.texture5AssetRef.LoadAssetAsync().Completed +=
                 (AsyncOperationHandle<Texture2D> obj) =>
                 {
+                    photoHandles.Add(obj);
                     if (obj.Status == AsyncOperationStatus.Succeeded)
                     {
                         ChangeImageTexture("CountryImage5", obj.Result);
-                        Addressables.Release(obj);
                     }
                     return;
                 };
             currentCountry.texture6AssetRef.LoadAssetAsync().Completed +=
                 (AsyncOperationHandle<Texture2D> obj) =>
                 {
+                    photoHandles.Add(obj);
                     if (obj.Status == AsyncOperationStatus.Succeeded)
                     {
                         ChangeImageTexture("CountryImage6", obj.Result);
-                        Addressables.Release(obj);
                     }
                     return;
                 };
+        }
+
+        void OnDestroy()
+        {
+            foreach (var handle in photoHandles)
+            {
+                Addressables.Release(handle);
+            }
         }
 
         /// <summary>

@@ -4,9 +4,9 @@ using UnityEngine;
 namespace MivoRia.Data
 {
     /// <summary>
-    /// Same menu path and order as IndicatorGroup's asset menu.
+    /// Its own asset menu entry, in the same order as IndicatorGroup's.
     /// </summary>
-    [CreateAssetMenu(fileName = "IndicatorGroup", menuName = "Calnoro/MivoRia/IndicatorGroup", order = 2)]
+    [CreateAssetMenu(fileName = "IndicatorMenuItem", menuName = "Calnoro/MivoRia/IndicatorMenuItem", order = 2)]
     public class IndicatorMenuItem : ScriptableObject
     {
         [SerializeField] private string indicator = null;

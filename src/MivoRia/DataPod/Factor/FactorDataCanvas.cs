@@ -40,10 +40,10 @@ namespace MivoRia.DataPod.Factor
             factorTitle.text = factor.name;
             // Get factor score and attribute config
             var factorInstance = currentCountry.factors[factor.id];
-            // An empty factor score shows no arc or bars, leaving the previous arc value on
-            // screen.
+            // An empty factor score empties the arc and shows no bars.
             if (string.IsNullOrEmpty(factorInstance.score))
             {
+                score.UpdateValue(0f, 100f);
                 return;
             }
             score.UpdateValue(StringToFloat(factorInstance.score), 100f);
