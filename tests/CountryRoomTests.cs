@@ -292,6 +292,38 @@ public class CountryRoomTests : World
         Assert.Equal(new[] { "Year", "Millions", "Title", "2000", "2004", "2008", "2012", "2016", "2020" }, texts.Take(9));
         Assert.Equal(new[] { "67", "France", "83", "Germany" }, texts.TakeLast(4));
         Assert.Equal(2, full.Count(s => s.Kind == "Disc"));
+
+        // Scaled 2x and offset (Population), a negative range (GDP), animated in normal mode (CO2) and
+        // without axes (a new graph): the frame ends, each tip stays between its points, and the axes,
+        // line and labels move together.
+        var population = Find<GraphPlotter>("Population Graph");
+        Build.Set(population, "scaleX", 2f, "scaleY", 2f, "positionOffset", new Vector2(0.5f, 0.25f), "animate", false);
+        Build.Set(Find<GraphPlotter>("GDP Graph"), "customXRange", -3f, "customYRange", -1.5f);
+        Build.Set(Find<GraphPlotter>("CO2 Graph"), "drawNormalGraph", true);
+        Build.Add<GraphPlotter>(Build.Obj("Bare Graph"), "graphData", population.graphData, "axisOn", false,
+            "drawNormalGraph", false, "useCustomRange", true, "animate", true, "timePerValue", 1f);
+        Assert.True(System.Threading.Tasks.Task.Run(() => Frames(1)).Wait(5000), "a frame hangs");
+        for (int i = 0; i < 90; i++)
+        {
+            Frames(1);
+            foreach (var line in Lines(Drawn("CO2 Graph")).Concat(Lines(Drawn("Bare Graph"))))
+            {
+                var xs = line.Points.Select(p => p.x).ToArray();
+                Assert.True(xs.Zip(xs.Skip(1)).All(p => p.First <= p.Second) && xs[^1] - xs[0] < 21, string.Join(" ", xs));
+            }
+        }
+        full = Drawn("Population Graph");
+        axes = full.Where(s => s.Kind == "Polyline" && Math.Abs(s.Size - 0.06f) < 1e-5f).ToArray();
+        Near(new Vector3(0, 2, 6.9f), axes[0].Points[0]);
+        Near(new Vector3(-6, 5, 6.9f), axes[1].Points[0]);
+        Near(new Vector3(-6, 2, 6.9f), Lines(full)[0].Points[0]);
+        Near(new Vector3(0, 5, 6.9f), Lines(full)[1].Points[^1]);
+        Vector3 At(string text) => full.First(s => s.Text == text).Points[0];
+        Near(new Vector3(-6, 1.85f, 6.9f), At("2000"));
+        Near(new Vector3(0, 1.85f, 6.9f), At("2020"));
+        Near(new Vector3(-6.3f, 2, 6.9f), At("61"));
+        Near(new Vector3(-2.76f, 0.91f, 6.9f), At("Year"));
+        Near(new Vector3(-6.15f, 4.1f, 6.9f), At("Millions"));
     }
 
     [Fact]
@@ -313,6 +345,14 @@ public class CountryRoomTests : World
         plotter.graphData = data;
         Frames(1);
         Assert.Single(Lines(Drawn("GDP Graph")));
+
+        // A five-value series keeps its labels through the animation's cap.
+        data.series[0].values = data.series[0].values.Take(5).ToArray();
+        for (int i = 0; i < 210; i++)
+        {
+            Frames(1);
+            Assert.Contains("France", Drawn("GDP Graph").Select(s => s.Text));
+        }
     }
 
     [Fact]

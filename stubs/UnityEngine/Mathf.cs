@@ -12,6 +12,7 @@ namespace UnityEngine
         public static float Sin(float f) => MathF.Sin(f);
         public static float Abs(float f) => MathF.Abs(f);
         public static float Min(float a, float b) => a < b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
         public static int RoundToInt(float f) => (int)MathF.Round(f, MidpointRounding.ToEven);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;

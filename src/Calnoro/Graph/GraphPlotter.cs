@@ -452,8 +452,9 @@ namespace Calnoro.Graph
             if (currentXMax > 1)
             {
                 // Once past the first step, the label shows the value at the growing tip's target
-                // index. Before that, it shows the first value.
-                yValue = Mathf.RoundToInt(series.values[currentXMax].y);
+                // index, or the last value once the whole series is drawn. Before that, it shows the
+                // first value.
+                yValue = Mathf.RoundToInt(series.values[Mathf.Min(currentXMax, series.values.Length - 1)].y);
             }
             else
             {
@@ -522,6 +523,7 @@ namespace Calnoro.Graph
                     {
                         using var seriesLine = new PolylinePath();
                         int arrayIndex = 0;
+                        var previousDataPoint = new Vector2();
                         foreach (var point in series.values)
                         {
                             var dataPoint = new Vector2();
@@ -551,37 +553,10 @@ namespace Calnoro.Graph
                                 {
                                     // Calculate interpolation factor
                                     var factor = 1 - (timeLeft / timePerValue);
-                                    float xMin, yMin, xMax, yMax;
 
-                                    if (useNegativeX)
-                                    {
-                                        // This applies the same mapping as GeneratePlotPointValue
-                                        // to the previous point and the current point. The growing
-                                        // tip is then interpolated between them.
-                                        xMin = series.values[arrayIndex - 1].x / customRangeVector.x / 2;
-                                        xMax = series.values[arrayIndex].x / customRangeVector.x / 2;
-                                    }
-                                    else
-                                    {
-                                        xMin = (series.values[arrayIndex - 1].x - lowestValue.x) / customRangeVector.x;
-                                        xMax = (series.values[arrayIndex].x - lowestValue.x) / customRangeVector.x;
-                                    }
-
-                                    if (useNegativeY)
-                                    {
-                                        yMin = series.values[arrayIndex - 1].y / customRangeVector.y / 2;
-                                        yMax = series.values[arrayIndex].y / customRangeVector.y / 2;
-                                    }
-                                    else
-                                    {
-                                        yMin = (series.values[arrayIndex - 1].y - lowestValue.y) / customRangeVector.y;
-                                        yMax = (series.values[arrayIndex].y - lowestValue.y) / customRangeVector.y;
-                                    }
-
-                                    var minVal = new Vector2(xMin, yMin);
-                                    var maxVal = new Vector2(xMax, yMax);
-
-                                    var lerpPoint = Vector2.Lerp(minVal, maxVal, factor);
+                                    // The growing tip is interpolated between the previous point
+                                    // and the current point, both mapped as every other point.
+                                    var lerpPoint = Vector2.Lerp(previousDataPoint, dataPoint, factor);
                                     seriesLine.AddPoint((lerpPoint + positionOffset) * new Vector2(scaleXGlobal, scaleYGlobal));
                                 }
                                 // Points after currentXMax are not added, so the line ends at the
@@ -590,6 +565,7 @@ namespace Calnoro.Graph
                                 {
                                     break;
                                 }
+                                previousDataPoint = dataPoint;
                                 arrayIndex++;
                             }
                             else
@@ -718,6 +694,9 @@ namespace Calnoro.Graph
         {
             if (!axisOn)
             {
+                // The plot still maps its points with the range vector and the lowest value.
+                GetAxisRange(out _, out _, out _, out _, out _, out _, out _);
+                SetCustomRangeVector();
                 return;
             }
 
@@ -747,7 +726,6 @@ namespace Calnoro.Graph
 
             DrawTitle(zero, xAxisRange, yAxisRange);
 
-            // The range vector is only refreshed here, so it is only updated while axisOn is true.
             SetCustomRangeVector();
 
             PlotGridUnits(zero, maxXVector, maxYVector, minXVector, minYVector);
@@ -755,10 +733,10 @@ namespace Calnoro.Graph
 
         private void SetCustomRangeVector()
         {
-            // Converts the data-units-per-axis-length ratio into the graph's own scale. For
-            // example, axisScaleX 2 with scaleXGlobal 1 gives 2, so a data distance of 10 plots as
-            // 5.
-            customRangeVector = new Vector2(axisScaleX / scaleXGlobal, axisScaleY / scaleYGlobal);
+            // Converts the data-units-per-axis-length ratio, taken on the scaled axis, into data
+            // units per unscaled unit, as the plot applies scaleXGlobal afterwards. For example,
+            // axisScaleX 2 with scaleXGlobal 1 gives 2, so a data distance of 10 plots as 5.
+            customRangeVector = new Vector2(axisScaleX * scaleXGlobal, axisScaleY * scaleYGlobal);
         }
 
         private void PlotGridUnits(Vector2 zero, Vector2 maxXVector, Vector2 maxYVector, Vector2 minXVector, Vector2 minYVector)
@@ -783,7 +761,7 @@ namespace Calnoro.Graph
 
                         // The 0.01 margin lets a tick that lands exactly on the axis end still be
                         // drawn despite float rounding.
-                        for (float i = zero.x; ((i + positionOffset.x) * scaleXGlobal) < ((maxXVector.x + positionOffset.x) * scaleXGlobal) + 0.01f; i += majorXMarkPos)
+                        for (float i = positionOffset.x; (i * scaleXGlobal) < maxXVector.x + 0.01f; i += majorXMarkPos)
                         {
                             using var majorXUnit = new PolylinePath();
                             DrawXUnits(zero, i, majorXUnit, majorUnitMarkingSize, majorUnitThickness / thicknessAdjustment, majorUnitColor);
@@ -815,7 +793,7 @@ namespace Calnoro.Graph
 
                         // This walks from the origin toward the negative end. The origin tick is
                         // drawn again by this loop.
-                        for (float i = zero.x; (i * scaleXGlobal + positionOffset.x) > (minXVector.x * scaleXGlobal + positionOffset.x) - 0.01f; i -= majorXMarkPos)
+                        for (float i = positionOffset.x; (i * scaleXGlobal) > minXVector.x - 0.01f; i -= majorXMarkPos)
                         {
                             using var majorXUnit = new PolylinePath();
                             DrawXUnits(zero, i, majorXUnit, majorUnitMarkingSize, majorUnitThickness / thicknessAdjustment, majorUnitColor);
@@ -848,7 +826,7 @@ namespace Calnoro.Graph
                             incYValue = lowestValue.y;
                         }
 
-                        for (float i = zero.y; (i * scaleYGlobal + positionOffset.y) < (maxYVector.y * scaleYGlobal + positionOffset.y) + 0.01f; i += majorYMarkPos)
+                        for (float i = positionOffset.y; (i * scaleYGlobal) < maxYVector.y + 0.01f; i += majorYMarkPos)
                         {
                             using var majorYUnit = new PolylinePath();
                             DrawYUnits(zero, i, majorYUnit, majorUnitMarkingSize, majorUnitThickness / thicknessAdjustment, majorUnitColor);
@@ -876,7 +854,7 @@ namespace Calnoro.Graph
                             incYValue = lowestValue.y;
                         }
 
-                        for (float i = zero.y; (i * scaleYGlobal + positionOffset.y) > (minYVector.y * scaleYGlobal + positionOffset.y) - 0.01f; i -= majorYMarkPos)
+                        for (float i = positionOffset.y; (i * scaleYGlobal) > minYVector.y - 0.01f; i -= majorYMarkPos)
                         {
                             using var majorYUnit = new PolylinePath();
                             DrawYUnits(zero, i, majorYUnit, majorUnitMarkingSize, majorUnitThickness / thicknessAdjustment, majorUnitColor);
@@ -898,7 +876,7 @@ namespace Calnoro.Graph
 
                     if ((maxXVector.x >= zero.x) || (customXRange < 0))
                     {
-                        for (float i = zero.x; (i * scaleXGlobal + positionOffset.x) < (maxXVector.x * scaleXGlobal + positionOffset.x) + 0.01f; i += minorXMarkPos)
+                        for (float i = positionOffset.x; (i * scaleXGlobal) < maxXVector.x + 0.01f; i += minorXMarkPos)
                         {
                             using var minorXUnit = new PolylinePath();
                             DrawXUnits(zero, i, minorXUnit, minorUnitMarkingSize, minorUnitThickness / thicknessAdjustment, minorUnitColor);
@@ -907,7 +885,7 @@ namespace Calnoro.Graph
 
                     if (minXVector.x <= zero.x)
                     {
-                        for (float i = zero.x; (i * scaleXGlobal + positionOffset.x) > (minXVector.x * scaleXGlobal + positionOffset.x) - 0.01f; i -= minorXMarkPos)
+                        for (float i = positionOffset.x; (i * scaleXGlobal) > minXVector.x - 0.01f; i -= minorXMarkPos)
                         {
                             using var minorXUnit = new PolylinePath();
                             DrawXUnits(zero, i, minorXUnit, minorUnitMarkingSize, minorUnitThickness / thicknessAdjustment, minorUnitColor);
@@ -921,7 +899,7 @@ namespace Calnoro.Graph
 
                     if (maxYVector.y >= zero.y)
                     {
-                        for (float i = zero.y; (i * scaleYGlobal + positionOffset.y) < (maxYVector.y * scaleYGlobal + positionOffset.y) + 0.01f; i += minorYMarkPos)
+                        for (float i = positionOffset.y; (i * scaleYGlobal) < maxYVector.y + 0.01f; i += minorYMarkPos)
                         {
                             using var minorYUnit = new PolylinePath();
                             DrawYUnits(zero, i, minorYUnit, minorUnitMarkingSize, minorUnitThickness / thicknessAdjustment, minorUnitColor);
@@ -930,7 +908,7 @@ namespace Calnoro.Graph
 
                     if (minYVector.y <= zero.y)
                     {
-                        for (float i = zero.y; (i * scaleYGlobal + positionOffset.y) > (minYVector.y * scaleYGlobal + positionOffset.y) - 0.01f; i -= minorYMarkPos)
+                        for (float i = positionOffset.y; (i * scaleYGlobal) > minYVector.y - 0.01f; i -= minorYMarkPos)
                         {
                             using var minorYUnit = new PolylinePath();
                             DrawYUnits(zero, i, minorYUnit, minorUnitMarkingSize, minorUnitThickness / thicknessAdjustment, minorUnitColor);
@@ -942,18 +920,18 @@ namespace Calnoro.Graph
 
         /// <summary>
         /// Converts a tick spacing in data units into local units. For example, pos 5 with a factor
-        /// of 2 gives 2.5, and halves to 1.25 when the axis spans both signs. Without a custom
-        /// range, the spacing is used as is.
+        /// of 2 (or -2, for a negative range) gives 2.5, and halves to 1.25 when the axis spans both
+        /// signs. Without a custom range, the spacing is used as is.
         /// </summary>
         private float GetIncrementAmount(float pos, float customerRangeVectorAxis, bool isNegative)
         {
             float valueFloat;
             if (useCustomRange)
             {
-                valueFloat = pos / customerRangeVectorAxis;
+                valueFloat = pos / Mathf.Abs(customerRangeVectorAxis);
                 if (isNegative)
                 {
-                    valueFloat = (pos / 2) / customerRangeVectorAxis;
+                    valueFloat = (pos / 2) / Mathf.Abs(customerRangeVectorAxis);
                 }
             }
             else
@@ -1003,8 +981,8 @@ namespace Calnoro.Graph
 
         private void DrawSingleAxis(Vector2 maxVector, Vector2 minVector, PolylinePath axis, float scale, Vector2 positionOffset)
         {
-            axis.AddPoint(maxVector * scale);
-            axis.AddPoint(minVector * scale);
+            axis.AddPoint(maxVector);
+            axis.AddPoint(minVector);
 
             Draw.Polyline(axis, false, axisThickness / thicknessAdjustment, axisColor);
         }
@@ -1048,32 +1026,32 @@ namespace Calnoro.Graph
 
                 if (useNegativeX)
                 {
-                    axisXLabelPosition = new Vector2((customMinX * scaleXGlobal) + axisFontOffsetX.x - 0.1f, (zero.y * scaleYGlobal) + axisFontOffsetX.y) + positionOffset;
+                    axisXLabelPosition = new Vector2(zero.x + (customMinX * scaleXGlobal) + axisFontOffsetX.x - 0.1f, zero.y + axisFontOffsetX.y);
                 }
                 else
                 {
-                    axisXLabelPosition = new Vector2(((zero.x + (customMaxX / 2)) * scaleXGlobal) + axisFontOffsetX.x, (zero.y * scaleYGlobal) - 0.3f + axisFontOffsetX.y) + positionOffset;
+                    axisXLabelPosition = new Vector2(zero.x + ((customMaxX / 2) * scaleXGlobal) + axisFontOffsetX.x, zero.y - 0.3f + axisFontOffsetX.y);
                 }
 
                 if (useNegativeY)
                 {
-                    axisYLabelPosition = new Vector2((zero.x * scaleXGlobal) + axisFontOffsetY.x, (customMaxY * scaleYGlobal) + axisFontOffsetY.y + 0.1f) + positionOffset;
+                    axisYLabelPosition = new Vector2(zero.x + axisFontOffsetY.x, zero.y + (customMaxY * scaleYGlobal) + axisFontOffsetY.y + 0.1f);
                     if (!useNegativeX)
                     {
                         // With only y signed, the x label moves next to the origin instead of the
                         // middle of the x axis.
-                        axisXLabelPosition = new Vector2((zero.x * scaleXGlobal) - 0.2f + axisFontOffsetX.x - 0.1f, (zero.y * scaleYGlobal) + axisFontOffsetX.y) + positionOffset;
+                        axisXLabelPosition = new Vector2(zero.x - 0.2f + axisFontOffsetX.x - 0.1f, zero.y + axisFontOffsetX.y);
                     }
                 }
                 else
                 {
-                    axisYLabelPosition = new Vector2((zero.x * scaleXGlobal) - 0.3f + axisFontOffsetY.x, zero.y + ((customMaxY / 2) * scaleYGlobal) + axisFontOffsetY.y) + positionOffset;
+                    axisYLabelPosition = new Vector2(zero.x - 0.3f + axisFontOffsetY.x, zero.y + ((customMaxY / 2) * scaleYGlobal) + axisFontOffsetY.y);
                 }
                 // With only x signed, the y label sits at the top of the y axis instead of halfway
                 // up.
                 if (useNegativeX && !useNegativeY)
                 {
-                    axisYLabelPosition = new Vector2((zero.x * scaleXGlobal) + axisFontOffsetY.x, (customMaxY * scaleYGlobal) + axisFontOffsetY.y + 0.1f) + positionOffset;
+                    axisYLabelPosition = new Vector2(zero.x + axisFontOffsetY.x, zero.y + (customMaxY * scaleYGlobal) + axisFontOffsetY.y + 0.1f);
                 }
 
                 Draw.Text(axisXLabelPosition, Vector3.forward, xAxisName, axisFontSize, xAxisNameColor);
