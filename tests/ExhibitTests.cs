@@ -44,6 +44,19 @@ public class ExhibitTests : World
         Assert.True(Mover.agent.enabled);
         Assert.False(UI<ZoomManager>("backButton").activeSelf);
         Assert.True(UI<ZoomManager>("mainToolbar").activeSelf);
+
+        // A room change while zoomed (the menu open beside the video) releases the focus and the
+        // video's player listeners, and the new room shows the toolbar.
+        var video = Find<VideoHandler>("Video");
+        Run("press Button (Locations)");
+        TapOn("Video");
+        Run("press Country Room");
+        Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Country Room");
+        Assert.Null(TouchableObject.lastTouched);
+        var paused = (System.Delegate)Get(Ump.EventManager, "PlayerPausedListener");
+        Assert.False(paused != null && paused.GetInvocationList().Any(d => d.Target == (object)video));
+        Assert.True(UI<ZoomManager>("mainToolbar").activeSelf);
+        Assert.False(UI<ZoomManager>("backButton").activeSelf);
     }
 
     [Fact]
@@ -131,6 +144,16 @@ public class ExhibitTests : World
         full.transform.position = Mover.transform.position + new Vector3(0, 0, 150);
         Until(() => Width(full) == 0);
         Assert.Same(full.defaultMaterial, full.GetComponent<Renderer>().sharedMaterial);
+
+        // A request that fails (the network is down) is made again as the player comes near.
+        var proxy = HttpClient.DefaultProxy;
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:1");
+        int before = log.Count;
+        var far = Poster("welcome.jpg", 1, true, 50);
+        Until(() => log.Skip(before).Any(m => m.Contains("Request Finished with Error")));
+        HttpClient.DefaultProxy = proxy;
+        far.transform.position = Mover.transform.position + new Vector3(0, 0, 5);
+        Until(() => Width(far) == 32);
     }
 
     [Fact]
@@ -261,6 +284,10 @@ public class ExhibitTests : World
         Assert.Null(Object.FindObjectOfType<VideoPlayerManager>().currentHandler);
         Assert.False(Ump.IsPlaying);
         Assert.False(UI<VideoUIManager>("videoUICanvas").activeSelf);
+
+        // The stream opens after the focus went: no handler takes its buffering event, and no error.
+        Until(() => Ump.Length > 0);
+        Assert.DoesNotContain(log, m => m.Contains("Exception"));
     }
 
     [Fact]
@@ -328,6 +355,20 @@ public class ExhibitTests : World
         TapOn("Audio");
         Until(() => Source.clip);
         Assert.NotSame(clip, Source.clip);
+
+        // A download that lands after the focus moved on (to the audio without a file) is dropped.
+        var noFile = Find<AudioHandler>("Audio (No File)");
+        noFile.Touched();
+        Find<AudioHandler>("Audio").Touched();
+        noFile.Touched();
+        Thread.Sleep(300);
+        Seconds(1);
+        Assert.Null(Source.clip);
+
+        // A folder goes between the podcasts' path and the file.
+        noFile.urlFolder = "foyer/";
+        noFile.urlFile = "a.ogg";
+        Assert.Equal("http://assets.example/storage/en/event/podcasts/foyer/a.ogg", noFile.GetPath());
     }
 
     [Fact]
@@ -360,6 +401,10 @@ public class ExhibitTests : World
         Find<AudioHandler>("Audio").Touched();
         Assert.Null(Object.FindObjectOfType<TextDisplayManager>().currentHandler);
         Assert.False(UI<TextUIManager>("textUICanvas").activeSelf);
+
+        // Touched within a second of the room's start, before its manager is found: no error.
+        Enter("Foyer", 0.1f);
+        Find<TextHandler>("Text").Touched();
     }
 
     [Fact]

@@ -119,6 +119,16 @@ public class MovingTests : World
         Assert.Equal(end, mover.transform.position);
         Assert.True(mover.agent.enabled);
 
+        // The portal touched in flight is dropped with its walk: a later walk does not run it.
+        mover.FastTrackTo(new Vector3(0, 0, -2), 2);
+        Program.Run("tapon Portal");
+        Seconds(1);
+        Program.Run("tap 960 200");
+        WalkUntilStopped();
+        Assert.Equal(0, mover.transform.rotation.eulerAngles.y);
+        Seconds(1);
+        Assert.Equal("Foyer", SceneManager.GetActiveScene().name);
+
         mover.ZoomTo(Find<Transform>("Poster"), new Vector3(0, 1, 0));
         Program.Run("tap 960 200");
         Assert.Contains(mover.status, new[] { ZOOMING, ZOOMED });

@@ -36,11 +36,12 @@ namespace Calnoro.VME.Media
         [SerializeField] private Material uniqueMaterial;
 
         /// <summary>
-        /// The manager lookup is delayed by one second, so OnFocus before then fails with a null
-        /// _apm.
+        /// The manager lookup is delayed by one second; until then, or with no manager in the
+        /// scene, OnFocus and OnFocusLost do nothing.
         /// </summary>
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             StartCoroutine(LateStart(1f));
         }
 
@@ -57,10 +58,10 @@ namespace Calnoro.VME.Media
 
         private IEnumerator SpawnLoadingAnimation()
         {
-            // The yield only pauses one frame; it does not skip the rest.
+            // A run while the indicator shows ends here, so only the first run hides it.
             if (isShowingAnimation)
             {
-                yield return null;
+                yield break;
             }
 
             if (!indicatorRoot)
@@ -81,8 +82,11 @@ namespace Calnoro.VME.Media
 
         private void InitLoadingAnimation()
         {
-            indicatorRoot = Instantiate(new GameObject(), transform.position, transform.rotation,
+            isShowingAnimation = true;
+            var template = new GameObject();
+            indicatorRoot = Instantiate(template, transform.position, transform.rotation,
                 gameObject.transform);
+            Destroy(template);
 
             // Dot spacing scales with the object's x scale so the three dots keep their relative
             // spacing.
@@ -118,11 +122,19 @@ namespace Calnoro.VME.Media
 
         internal override void OnFocus()
         {
+            if (!_apm)
+            {
+                return;
+            }
             _apm.OnFocus(this);
         }
 
         internal override void OnFocusLost()
         {
+            if (!_apm)
+            {
+                return;
+            }
             // Saves the playback fraction so refocusing can resume from the same point.
             lastPosition = _apm.Position;
 
@@ -157,7 +169,7 @@ namespace Calnoro.VME.Media
                 return null;
             }
 
-            var path = urlPostfixAudios + urlFile;
+            var path = urlPostfixAudios + urlFolder + urlFile;
             return path;
         }
     }

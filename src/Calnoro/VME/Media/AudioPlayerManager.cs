@@ -62,12 +62,12 @@ namespace Calnoro.VME.Media
         public void OnFocus(AudioHandler handler)
         {
             // Refocusing the same file keeps the loaded clip and its playback state.
-            if (currentHandler && currentHandler.urlFile == handler.urlFile) // same file, do not reload
+            if (currentHandler && currentHandler.GetPath() == handler.GetPath()) // same file, do not reload
             {
                 return;
             }
 
-            if (currentHandler && currentHandler.urlFile != handler.urlFile) // new file, need to reload
+            if (currentHandler && currentHandler.GetPath() != handler.GetPath()) // new file, need to reload
             {
                 if (_audioSource.isPlaying)
                 {
@@ -144,12 +144,13 @@ namespace Calnoro.VME.Media
                 ((DownloadHandlerAudioClip)www.downloadHandler).streamAudio = true;
                 yield return www.SendWebRequest();
 
-                // Only connection errors are filtered out; other failures still reach GetContent.
-                if (www.result == UnityWebRequest.Result.ConnectionError)
+                // A failed request is only logged, and a download for a file that no longer has focus
+                // is dropped, so it cannot replace the focused file's clip.
+                if (www.result != UnityWebRequest.Result.Success)
                 {
                     Debug.Log(www.error);
                 }
-                else
+                else if (currentHandler && currentHandler.GetPath() == url)
                 {
                     var aud = DownloadHandlerAudioClip.GetContent(www);
                     _audioSource.clip = aud;

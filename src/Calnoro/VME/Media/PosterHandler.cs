@@ -46,8 +46,9 @@ namespace Calnoro.VME.Media
         private PictureState state;
 
 
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             state = PictureState.NOT_LOADED;
             player = GameObject.FindGameObjectWithTag("Player");
             
@@ -170,13 +171,16 @@ namespace Calnoro.VME.Media
             m_Renderer = GetComponent<Renderer>();
 
             //Destroying the texture immediately when clearing the poster avoids double spawning of the new found poster texture which is the old image for a few frames
+            // The renderer's own material copy goes with it, as the default material replaces it.
             if (Application.isEditor)
             {
                 DestroyImmediate(m_Renderer.material.mainTexture);
+                DestroyImmediate(m_Renderer.material);
             }
             else
             {
                 Destroy(m_Renderer.material.mainTexture);
+                Destroy(m_Renderer.material);
             }
 
             m_Renderer.material = defaultMaterial;
@@ -207,8 +211,7 @@ namespace Calnoro.VME.Media
 
                         m_Renderer.material.SetTexture("_MainTex", texture);
 
-                        // The state only advances if it still matches the request. A failed
-                        // request leaves it stuck in *_REQ.
+                        // The state only advances if it still matches the request.
                         if (state == PictureState.LOW_RES_REQ)
                         {
                             state = PictureState.LOW_RES_LOADED;
@@ -255,6 +258,13 @@ namespace Calnoro.VME.Media
                 case BestHTTP.HTTPRequestStates.TimedOut:
                     UnityEngine.Debug.LogError("Processing the request Timed Out!");
                     break;
+            }
+
+            // A failed request settles at its level as well (each *_REQ is followed by its
+            // *_LOADED), so Update goes on and asks again when the player's distance calls for it.
+            if (state == PictureState.LOW_RES_REQ || state == PictureState.MED_RES_REQ || state == PictureState.HI_RES_REQ)
+            {
+                state++;
             }
         }
     }

@@ -9,8 +9,9 @@ namespace Calnoro.VME.Media
         [TextArea(1,10)] public string title;
         [TextArea(5, 10)] public string description;
 
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             StartCoroutine(LateStart(1));
         }
 
@@ -19,8 +20,8 @@ namespace Calnoro.VME.Media
         }
 
         /// <summary>
-        /// _tdm is only found one second after Start, so OnFocus and OnFocusLost need that delay to
-        /// have passed first.
+        /// _tdm is only found one second after Start; until then, or with no manager in the scene,
+        /// OnFocus and OnFocusLost do nothing.
         /// </summary>
         IEnumerator LateStart(float waitTime)
         {
@@ -31,11 +32,19 @@ namespace Calnoro.VME.Media
 
         internal override void OnFocus()
         {
+            if (!_tdm)
+            {
+                return;
+            }
             _tdm.OnFocus(this);
         }
 
         internal override void OnFocusLost()
         {
+            if (!_tdm)
+            {
+                return;
+            }
             _tdm.OnFocusLost();
         }
     }

@@ -10,7 +10,7 @@ namespace Calnoro.VME.Media
     {
         public static TouchableObject lastTouched;
         public static event Action OnNewObjectTouched;
-        private void Start()
+        protected virtual void Start()
         {
             if (Calnoro.VME.Scripts.Baz.SceneController.Instance)
             {

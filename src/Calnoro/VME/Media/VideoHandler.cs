@@ -39,8 +39,9 @@ namespace Calnoro.VME.Media
         /// The poster is loaded from urlPostfixImages + urlFolder + urlFile + "_800k.jpg". For
         /// example, folder "a/" and file "b" end in "a/b_800k.jpg".
         /// </summary>
-        void Start()
+        protected override void Start()
         {
+            base.Start();
             InitScreens();
             state = PictureState.NOT_LOADED;
             state = PictureState.LOW_RES_REQ;
@@ -93,13 +94,13 @@ namespace Calnoro.VME.Media
 
         /// <summary>
         /// The first call builds the indicator and later calls reshow it. Either way it hides three
-        /// seconds later.
+        /// seconds later; a call while it shows does nothing.
         /// </summary>
         IEnumerator SpawnLoadingAnimation()
         {
             if (isShowingAnimation)
             {
-                yield return null;
+                yield break;
             }
 
             if (!indicatorRoot)
@@ -126,9 +127,13 @@ namespace Calnoro.VME.Media
                 return;
             }
 
+            isShowingAnimation = true;
+
             // The root sits at this object's pose and is parented to it, so the indicator follows
-            // the screen.
-            indicatorRoot = Instantiate(new GameObject(), transform.position, transform.rotation, gameObject.transform);
+            // the screen. The empty template it is cloned from goes.
+            var template = new GameObject();
+            indicatorRoot = Instantiate(template, transform.position, transform.rotation, gameObject.transform);
+            Destroy(template);
 
             // Dot spacing scales with the object's x scale. For example, scale 2 gives 0.26 units
             // between dots.

@@ -113,11 +113,18 @@ namespace Calnoro.VME.Media
 
         private void OnBuffering(float obj)
         {
-            currentHandler.TriggerLoadingAnimation();
+            if (currentHandler)
+            {
+                currentHandler.TriggerLoadingAnimation();
+            }
         }
 
         private void OnPlaying()
         {
+            if (!currentHandler)
+            {
+                return;
+            }
             var savedPosition = GetPosition();
             if(savedPosition != ump.Position)
             {
@@ -127,11 +134,14 @@ namespace Calnoro.VME.Media
 
         /// <summary>
         /// The screens are reassigned once a frame is ready, so the image reaches the current
-        /// handler's renderers.
+        /// handler's renderers. With no current handler they stay as they are.
         /// </summary>
         private void OnImageReady(Texture2D obj)
         {
-            ump.RenderingObjects = currentHandler.screens;
+            if (currentHandler)
+            {
+                ump.RenderingObjects = currentHandler.screens;
+            }
         }
     }
 }

@@ -150,8 +150,8 @@ namespace Calnoro.VME.Player
 
         private bool InteractWithTouch()
         {
-            // Uses the mouse position rather than the touch position.
-            var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+            // A tap does not move, so the ray goes through the point where it began.
+            var ray = Camera.main.ScreenPointToRay(firstpoint);
 
             if (Physics.Raycast(ray, out var raycastHit, maxClickDistance))
             {
@@ -181,9 +181,9 @@ namespace Calnoro.VME.Player
             return false;
         }
 
-        private static Ray GetMouseRay()
+        private Ray GetMouseRay()
         {
-            return Camera.main.ScreenPointToRay(Input.mousePosition);
+            return Camera.main.ScreenPointToRay(firstpoint);
         }
         
         /// <summary>

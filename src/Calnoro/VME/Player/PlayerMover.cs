@@ -139,6 +139,8 @@ namespace Calnoro.VME.Player
 
         public void StartMoveAction(Vector3 destination)
         {
+            // A plain walk drops an interactable clicked earlier, so it does not run on arrival.
+            currentInteractable = null;
             MoveTo(destination);
         }
 

@@ -54,8 +54,9 @@ namespace Calnoro.VME.UI
                 playerMover.OnUnzoom += OnUnzoom;
             }
             
-            // Each new scene starts unzoomed, so the back button is hidden.
+            // Each new scene starts unzoomed, so the back button is hidden and the toolbar shown.
             backButton.SetActive(false);
+            mainToolbar.SetActive(true);
         }
 
         /// <summary>

@@ -97,6 +97,10 @@ namespace Calnoro.VME.Scripts.UI
 
         private void OnDestroy()
         {
+            if (_apm)
+            {
+                _apm.OnPlayerPositionChanged -= OnPlayerPositionChanged;
+            }
             if (Calnoro.VME.Scripts.Baz.SceneController.Instance)
             {
                 Calnoro.VME.Scripts.Baz.SceneController.Instance.AfterSceneLoad -= AfterSceneLoad;

@@ -95,6 +95,10 @@ namespace Calnoro.VME.Scripts.UI
 
         private void OnDestroy()
         {
+            if (ump)
+            {
+                ump.EventManager.PlayerPositionChangedListener -= OnPlayerPositionChanged;
+            }
             if (Calnoro.VME.Scripts.Baz.SceneController.Instance)
             {
                 Calnoro.VME.Scripts.Baz.SceneController.Instance.AfterSceneLoad -= AfterSceneLoad;
