@@ -13,8 +13,9 @@ namespace MivoRia.DataPod
         [SerializeField] GameObject dataCube;
         [SerializeField] protected TextMesh label;
 
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             // Ping-pong loop between the start height and 0.4 units higher, taking 1.5 to 2
             // seconds per leg.
             LeanTween.moveY(dataCube, dataCube.transform.position.y + 0.4f, Random.Range(1.5f, 2f))
