@@ -196,5 +196,10 @@ namespace UnityEngine.AddressableAssets
         {
             Released.Add(handle.Result);
         }
+
+        public static void Release<T>(T obj)
+        {
+            Released.Add(obj);
+        }
     }
 }

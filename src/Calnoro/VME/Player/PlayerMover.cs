@@ -137,6 +137,13 @@ namespace Calnoro.VME.Player
             ProcessStatus();
         }
 
+        // The save data stays loaded while this player lives and is let go with it.
+        void OnDestroy()
+        {
+            if (playerSaveData != null)
+                Addressables.Release(playerSaveData);
+        }
+
         public void StartMoveAction(Vector3 destination)
         {
             // A plain walk drops an interactable clicked earlier, so it does not run on arrival.
