@@ -10,11 +10,11 @@ public class DoorTrigger : MonoBehaviour
     private float slideDistance = 2f;
 
     /// <summary>
-    /// _foo and _baa hold the closed positions: x of the left/right doors, or y of top/bottom when
-    /// no left door is set.
+    /// The closed positions: x of the left/right doors, or y of top/bottom when no left door is
+    /// set.
     /// </summary>
-    private float _foo;
-    private float _baa;
+    private float _leftOrTopClosed;
+    private float _rightOrBottomClosed;
     
     // Start is called before the first frame update
     void Start()
@@ -23,16 +23,16 @@ public class DoorTrigger : MonoBehaviour
         // bottomDoor whenever topDoor is.
         if (leftDoor)
         {
-            _foo = leftDoor.transform.localPosition.x;
-            _baa = rightDoor.transform.localPosition.x;
+            _leftOrTopClosed = leftDoor.transform.localPosition.x;
+            _rightOrBottomClosed = rightDoor.transform.localPosition.x;
 
             return;
         }
 
         if (topDoor)
         {
-            _foo = topDoor.transform.localPosition.y;
-            _baa = bottomDoor.transform.localPosition.y;
+            _leftOrTopClosed = topDoor.transform.localPosition.y;
+            _rightOrBottomClosed = bottomDoor.transform.localPosition.y;
 
         }
     }
@@ -63,16 +63,16 @@ public class DoorTrigger : MonoBehaviour
     {
         if (leftDoor)
         {
-            LeanTween.moveLocalX(leftDoor, _foo + slideDistance, 1f).setEaseInOutSine();
-            LeanTween.moveLocalX(rightDoor, _baa - slideDistance, 1f).setEaseInOutSine();
+            LeanTween.moveLocalX(leftDoor, _leftOrTopClosed + slideDistance, 1f).setEaseInOutSine();
+            LeanTween.moveLocalX(rightDoor, _rightOrBottomClosed - slideDistance, 1f).setEaseInOutSine();
 
             return;
         }
 
         if (topDoor)
         {
-            LeanTween.moveLocalY(topDoor, _foo + slideDistance, 1f).setEaseInOutSine();
-            LeanTween.moveLocalY(bottomDoor, _baa - slideDistance, 1f).setEaseInOutSine();
+            LeanTween.moveLocalY(topDoor, _leftOrTopClosed + slideDistance, 1f).setEaseInOutSine();
+            LeanTween.moveLocalY(bottomDoor, _rightOrBottomClosed - slideDistance, 1f).setEaseInOutSine();
 
         }
     }
@@ -84,16 +84,16 @@ public class DoorTrigger : MonoBehaviour
     {
        if (leftDoor)
        {
-            LeanTween.moveLocalX(leftDoor, _foo, 1f).setEaseInOutSine();
-            LeanTween.moveLocalX(rightDoor, _baa, 1f).setEaseInOutSine();
+            LeanTween.moveLocalX(leftDoor, _leftOrTopClosed, 1f).setEaseInOutSine();
+            LeanTween.moveLocalX(rightDoor, _rightOrBottomClosed, 1f).setEaseInOutSine();
 
             return;
        }
        
        if (topDoor)
        {
-            LeanTween.moveLocalY(topDoor, _foo, 1f).setEaseInOutSine();
-            LeanTween.moveLocalY(bottomDoor, _baa, 1f).setEaseInOutSine();
+            LeanTween.moveLocalY(topDoor, _leftOrTopClosed, 1f).setEaseInOutSine();
+            LeanTween.moveLocalY(bottomDoor, _rightOrBottomClosed, 1f).setEaseInOutSine();
        }
     }
     

@@ -923,15 +923,15 @@ namespace Calnoro.Graph
         /// of 2 (or -2, for a negative range) gives 2.5, and halves to 1.25 when the axis spans both
         /// signs. Without a custom range, the spacing is used as is.
         /// </summary>
-        private float GetIncrementAmount(float pos, float customerRangeVectorAxis, bool isNegative)
+        private float GetIncrementAmount(float pos, float customRangeVectorAxis, bool isNegative)
         {
             float valueFloat;
             if (useCustomRange)
             {
-                valueFloat = pos / Mathf.Abs(customerRangeVectorAxis);
+                valueFloat = pos / Mathf.Abs(customRangeVectorAxis);
                 if (isNegative)
                 {
-                    valueFloat = (pos / 2) / Mathf.Abs(customerRangeVectorAxis);
+                    valueFloat = (pos / 2) / Mathf.Abs(customRangeVectorAxis);
                 }
             }
             else

@@ -28,11 +28,11 @@ namespace Calnoro.VME
 
         private GameObject player;
 
-        private Collider collider1;
+        private Collider touchCollider;
 
         private void Awake()
         { 
-            collider1 = GetComponent<Collider>();
+            touchCollider = GetComponent<Collider>();
         }
 
         private void Start()
@@ -52,11 +52,11 @@ namespace Calnoro.VME
             // refreshed by UpdateFloatingIcon.
             if (distFromCamera <= touchRange)
             {
-                collider1.enabled = true;
+                touchCollider.enabled = true;
             }
             else
             {
-                collider1.enabled = false;
+                touchCollider.enabled = false;
             }
         }
 

@@ -346,10 +346,10 @@ namespace Calnoro.VME.Media
         {
             foreach (var p in screens)
             {
-                Renderer m_Renderer = p.GetComponent<Renderer>();
+                Renderer screenRenderer = p.GetComponent<Renderer>();
                 // The replaced texture is destroyed before the poster takes its place.
-                Destroy(m_Renderer.material.mainTexture);
-                m_Renderer.material.SetTexture("_MainTex", posterTexture);
+                Destroy(screenRenderer.material.mainTexture);
+                screenRenderer.material.SetTexture("_MainTex", posterTexture);
             }
         }
     }

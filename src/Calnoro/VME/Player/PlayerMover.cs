@@ -102,9 +102,9 @@ namespace Calnoro.VME.Player
                 return;
             }
 
-            var round = StartingPosition.FindStartingPosition(startingPositionName);
+            var startingPoint = StartingPosition.FindStartingPosition(startingPositionName);
 
-            if (round != null)
+            if (startingPoint != null)
             {
                 Debug.Log("Starting position " + startingPositionName + " found");
                 
@@ -112,11 +112,9 @@ namespace Calnoro.VME.Player
                 // back onto its old nav mesh position.
                 agent.enabled = false;
 
-                //make a reference to the transform you just in the hierarchy.
-                var newTransform = round;
                 //update the player's position. NOTE: do not update anything that will make it more complicated than this please.
-                transform.position = newTransform.position;
-                transform.rotation = newTransform.rotation;
+                transform.position = startingPoint.position;
+                transform.rotation = startingPoint.rotation;
 
                 // Run before the agent comes back on so the camera view matches the new rotation.
                 firstPersonController.ResetCamera();

@@ -50,26 +50,26 @@ namespace MivoRia.DataPod.Indicator
 
         private void InitValues()
         {
-            ClearAttributes();
+            ClearIndicatorButtons();
 
             // One button per indicator in the group, rebuilt on every focus; Destroy is deferred,
             // so old buttons remain until the end of the frame.
             foreach (var indicator in indicatorGroup.indicators)
             {
-                var attrib = SpawnAttribute().GetComponent<IndicatorButton>();
-                attrib.idc = this;
-                attrib.indicator = indicator;
-                attrib.UpdateLabel();
+                var indicatorButton = SpawnIndicatorButton().GetComponent<IndicatorButton>();
+                indicatorButton.idc = this;
+                indicatorButton.indicator = indicator;
+                indicatorButton.UpdateLabel();
             }
         }
 
-        public void ClearAttributes()
+        public void ClearIndicatorButtons()
         {
             for (int i = indicatorButtonsContainer.transform.childCount - 1; i >= 0; i--)
                 Destroy(indicatorButtonsContainer.transform.GetChild(i).gameObject);
         }
 
-        public GameObject SpawnAttribute()
+        public GameObject SpawnIndicatorButton()
         {
             return Instantiate(indicatorButtonPrefab, indicatorButtonsContainer.transform);
         }
