@@ -30,7 +30,7 @@ public class SceneChangeMenuButton : MonoBehaviour
 
         // The starting location is saved before the load starts, even when it is empty. Both
         // canvases are hidden after the fade begins.
-        SceneController.Instance.playerSaveData.Save("starting position", startingLocation);
+        SceneController.Instance.playerSaveData.Save(PlayerMover.startingPositionKey, startingLocation);
         SceneController.Instance.FadeAndLoadScene(scene);
         locationsCanvas.SetActive(false);
         countriesCanvas.SetActive(false);

@@ -13,7 +13,7 @@ public class customBarSelection : MonoBehaviour
         {
             GetComponentInParent<masterBarSelection>().Register(this);
         }
-        catch (System.Exception ex)
+        catch (System.Exception)
         {}
     }
     private void OnDestroy()
@@ -22,7 +22,7 @@ public class customBarSelection : MonoBehaviour
         {
             GetComponentInParent<masterBarSelection>().Unregister(this);
         }
-        catch (System.Exception ex)
+        catch (System.Exception)
         { }
     }
     /// <summary>

@@ -72,9 +72,8 @@ namespace Calnoro.VME.Player
 
         public void ResetCamera()
         {
-            Vector3 playerRotation = player.transform.rotation.eulerAngles;
-            xAngle = (0);
-            yAngle = (0);
+            xAngle = 0;
+            yAngle = 0;
             transform.localRotation = Quaternion.Euler(yAngle, xAngle, 0);
         }
 
