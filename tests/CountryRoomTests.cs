@@ -16,7 +16,7 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs 17-22: the country room, its pods and canvases, the wall graphs and the country data.</summary>
+/// <summary>The country room, its pods and canvases, the wall graphs and the country data.</summary>
 public class CountryRoomTests : World
 {
     static Country France => CountryRoomScene.Countries[0];

@@ -14,8 +14,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Jobs 11-16 in the example's Foyer (and the Country Room's PDF pods): touch and zoom, posters,
-/// video, audio, text and documents, driven by the example's typed commands.
+/// Touch and zoom, posters, video, audio, text and documents in the example's Foyer (and the
+/// Country Room's PDF pods), driven by the example's typed commands.
 /// </summary>
 public class ExhibitTests : World
 {

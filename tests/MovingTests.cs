@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static Calnoro.VME.Player.PlayerMover.StatusState;
 
-/// <summary>Jobs 6-10 in the Foyer: looking around, walking, the escalator, the portal and the doors.</summary>
+/// <summary>Looking around, walking, the escalator, the portal and the doors in the Foyer.</summary>
 public class MovingTests : World
 {
     readonly PlayerMover mover;

@@ -9,7 +9,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Jobs 23-26 in the Foyer: the ambient scenery, the FPS display, the charts and the decals.
+/// The ambient scenery, the FPS display, the charts and the decals in the Foyer.
 /// </summary>
 public class SceneryTests : World
 {

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1-5: boot, room bootstrap, room changes, room state and room info.</summary>
+/// <summary>Boot, room bootstrap, room changes, room state and room info.</summary>
 public class StartAndScenesTests : World
 {
     static string Active => SceneManager.GetActiveScene().name;
